@@ -1,0 +1,7 @@
+namespace MileZo.WorkContexts
+{
+    public interface IWorkContextScope : IDisposable
+    {
+        object Resolve(Type type);
+    }
+}
