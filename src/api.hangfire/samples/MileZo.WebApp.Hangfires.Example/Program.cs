@@ -9,7 +9,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddMileZoHangfire();
 
 var app = builder.Build();
-SolroVanContexts.Context = app.Services;
+ServiceContexts.Context = app.Services;
 app.UseMileZoHangfireDashboard();
 app.MapGet("/greet", (string name, IBackgroundJobClient jobs) => jobs.Enqueue<Greeter>(greeter => greeter.Greet(name)));
 app.Run();

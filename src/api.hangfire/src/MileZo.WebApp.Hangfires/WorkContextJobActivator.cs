@@ -14,7 +14,7 @@ namespace MileZo.WebApp.Hangfires
 
         public override JobActivatorScope BeginScope(JobActivatorContext context)
         {
-            return new WorkContextJobActivatorScope(SolroVanContexts.Context.CreateScopeWithWorkContextForNewTask());
+            return new WorkContextJobActivatorScope(ServiceContexts.Context.CreateScopeWithWorkContextForNewTask());
         }
 
         internal class WorkContextJobActivatorScope : JobActivatorScope

@@ -18,7 +18,7 @@ namespace MileZo.WebApp.Hangfires.Tests
             builder.Services.AddScoped<Dependency>();
             builder.Services.AddMileZoHangfire(storage);
             var app = builder.Build();
-            SolroVanContexts.Context = app.Services;
+            ServiceContexts.Context = app.Services;
             configure?.Invoke(app);
             await app.StartAsync();
             return app;

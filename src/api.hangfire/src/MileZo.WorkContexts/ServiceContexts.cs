@@ -1,6 +1,6 @@
 namespace MileZo.WorkContexts
 {
-    public static class SolroVanContexts
+    public static class ServiceContexts
     {
         public static IServiceProvider Context { get; set; } = null!;
     }
