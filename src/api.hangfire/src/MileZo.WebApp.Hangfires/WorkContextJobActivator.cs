@@ -19,18 +19,18 @@ namespace MileZo.WebApp.Hangfires
 
         internal class WorkContextJobActivatorScope : JobActivatorScope
         {
-            private readonly IWorkContextScope _activator;
+            private readonly IWorkContextScope _scope;
             private readonly List<IDisposable> _disposables = new();
 
-            public WorkContextJobActivatorScope([NotNull] IWorkContextScope activator)
+            public WorkContextJobActivatorScope([NotNull] IWorkContextScope scope)
             {
-                _activator = activator ?? throw new ArgumentNullException(nameof(activator));
-                _disposables.Add(activator);
+                _scope = scope ?? throw new ArgumentNullException(nameof(scope));
+                _disposables.Add(scope);
             }
 
             public override object Resolve(Type type)
             {
-                return _activator.Resolve(type);
+                return _scope.Resolve(type);
             }
 
             public override void DisposeScope()
